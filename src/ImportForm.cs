@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using DalleRex.CommonData;
 namespace DalleRex.MobileDevice
 {
-	public class ImportForm : Form
+	public class ImportForm : Form, DalleRex.PlugIn.IPlugInForm
 	{
 		private System.ComponentModel.IContainer components;
 		private TreeView m_TreeView;

@@ -270,7 +270,7 @@ namespace DalleRex.MobileDevice
 			// Only works when the remote path starts with the database location, because the
 			// prefix is cut off by string replacement.
 			String l_RelativePath = a_strRemotePath.Replace(m_strDataBaseLocation, "");
-			l_RelativePath = l_RelativePath.Trim(@"\".ToCharArray());
+			l_RelativePath = l_RelativePath.Trim(@"\/".ToCharArray());
 
 			String l_strFull = System.IO.Path.Combine(m_strTempDirLoc, l_RelativePath);
 			// The subfolder has to exist before the copy, and CreateDirectory does nothing when it
@@ -399,12 +399,13 @@ namespace DalleRex.MobileDevice
 			}
 
 			// The tree has to be built on the UI thread, so it is marshalled through the progress
-			// form instead of being called directly from this worker thread.
-			m_ProgressForm.CloseEx();
+			// form instead of being called directly from this worker thread, before the form closes
+			// and its closing shows the import form.
 			{
 				BuildTreeDelegate l_Delegate = new BuildTreeDelegate(BuildTreeStructure);
 				m_ProgressForm.BeginInvoke(l_Delegate);
 			}
+			m_ProgressForm.CloseEx();
 		}
 		
 

@@ -13,7 +13,7 @@ public class PdaImportTests
 	[Fact]
 	public void ImportFromPDAShowsTheDevicesTreeUntilClosed()
 	{
-		Fixture.MakeDevice("\\My Documents\\DalleRex\\DataBase\0");
+		string l_strDataBase = Path.Combine(Fixture.MakeDevice("\\My Documents\\DalleRex\\DataBase\0"), "My Documents/DalleRex/DataBase");
 		string l_strTemp = Path.Combine(Application.CommonAppDataPath, "TempFiles");
 		ToolStripItem[] l_Items = Fixture.MenuItems(m_Host);
 		l_Items[0].PerformClick();
@@ -24,6 +24,12 @@ public class PdaImportTests
 		Assert.Equal(new[] { "Site A", "Site B" }, Fixture.Node(l_Form, "Zone 1").Nodes.Cast<TreeNode>().Select(n => n.Text));
 		Assert.Equal("1,2,3", File.ReadAllText(Path.Combine(l_strTemp, "Site A", "Flow.txt")));
 		Assert.All(l_Items, i => Assert.False(i.Enabled));
+
+		// a site added on the device meanwhile comes with Refresh
+		File.WriteAllText(Path.Combine(l_strDataBase, "FileStructure.xml"), "<FileStructure><Configuration Name=\"Site D\"/></FileStructure>");
+		((Button)l_Form.Controls["buttonRefresh"]).PerformClick();
+		Assert.True(l_Form.Visible);
+		Assert.Equal("Site D", l_Form.TreeView.Nodes[0].Nodes[0].Text);
 
 		l_Form.Close();
 		Assert.False(Directory.Exists(l_strTemp));

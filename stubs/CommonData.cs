@@ -1,7 +1,5 @@
 // Stand-in for the host's data model (DalleRex.CommonData): the objects of a database tree and the data of a site.
-using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace DalleRex.CommonData
 {

@@ -79,9 +79,9 @@ static class Fixture
 		return a_Host.MdiChildren.OfType<ImportForm>().SingleOrDefault();
 	}
 
-	public static Button ImportButton(ImportForm a_Form)
+	public static Button Button(ImportForm a_Form, string a_strName)
 	{
-		return (Button)a_Form.Controls["buttonImport"];
+		return (Button)a_Form.Controls[a_strName];
 	}
 
 	/// <summary>

@@ -27,7 +27,7 @@ public class PdaImportTests
 
 		// a site added on the device meanwhile comes with Refresh
 		File.WriteAllText(Path.Combine(l_strDataBase, "FileStructure.xml"), "<FileStructure><Configuration Name=\"Site D\"/></FileStructure>");
-		((Button)l_Form.Controls["buttonRefresh"]).PerformClick();
+		Fixture.Button(l_Form, "buttonRefresh").PerformClick();
 		Assert.True(l_Form.Visible);
 		Assert.Equal("Site D", l_Form.TreeView.Nodes[0].Nodes[0].Text);
 

@@ -27,7 +27,7 @@ public class RemoteImportTests
 		Assert.Equal("Remote Database", m_Form.TreeView.Nodes[0].Text);
 		Fixture.Tick(m_Form, Fixture.Node(m_Form, "North"), true);
 		Fixture.Tick(m_Form, Fixture.Node(m_Form, "Site B"), false);
-		Fixture.ImportButton(m_Form).PerformClick();
+		Fixture.Button(m_Form, "buttonImport").PerformClick();
 
 		string l_strSite = Path.Combine(m_strHostFolder, "Site A");
 		Assert.Equal("1,2,3", File.ReadAllText(Path.Combine(l_strSite, "Flow.txt")));
@@ -44,7 +44,7 @@ public class RemoteImportTests
 	public void TicksFollowTheTreeAndImportNeedsATickedSite()
 	{
 		OpenRemote();
-		Button l_Import = Fixture.ImportButton(m_Form);
+		Button l_Import = Fixture.Button(m_Form, "buttonImport");
 		Assert.False(l_Import.Enabled);
 
 		Fixture.Tick(m_Form, Fixture.Node(m_Form, "North"), true);
@@ -60,7 +60,7 @@ public class RemoteImportTests
 		Assert.False(l_Import.Enabled);
 
 		Fixture.Tick(m_Form, Fixture.Node(m_Form, "Site C"), true);
-		((Button)m_Form.Controls["buttonRefresh"]).PerformClick();
+		Fixture.Button(m_Form, "buttonRefresh").PerformClick();
 		Assert.False(l_Import.Enabled);
 		Assert.False(Fixture.Node(m_Form, "Site C").Checked);
 		m_Host.Dispose();

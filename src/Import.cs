@@ -326,7 +326,8 @@ namespace DalleRex.MobileDevice
 
 				System.Threading.Thread l_Thread = new System.Threading.Thread(l_Delegate);
 				l_Thread.Name = "PDA Import - Database Copy Thread";
-				l_Thread.Start();
+				// Started only once the progress form is shown, so the thread can never close it first.
+				m_ProgressForm.Shown += delegate { l_Thread.Start(); };
 
 				m_State = ImportState.Progress;
 				m_ProgressForm.ShowDialogEx(m_objSourcePlugIn.Host.MainForm);
@@ -677,7 +678,7 @@ namespace DalleRex.MobileDevice
 		}
 
 		/// <summary>
-		/// Starts the import thread before showing the modal progress form, which blocks until
+		/// Starts the import thread once the modal progress form is shown; the form blocks until
 		/// ImportSelected closes it.
 		/// </summary>
 		private void m_ImportForm_UserImport()
@@ -689,7 +690,7 @@ namespace DalleRex.MobileDevice
 
 			System.Threading.Thread l_Thread = new System.Threading.Thread(l_Delegate);
 			l_Thread.Name = " PDA Import Thread";
-			l_Thread.Start();
+			m_ProgressForm.Shown += delegate { l_Thread.Start(); };
 
 			m_ImportForm.DisableControls();
 			m_ProgressForm.FormClosed += new FormClosedEventHandler(m_ProgressForm_FormClosed);

@@ -20,8 +20,6 @@ namespace Valmebex.CommonStuff
 			StartPosition = FormStartPosition.CenterParent;
 			ControlBox = false;
 			ShowInTaskbar = false;
-			// worker threads marshal through the handle before the form is shown
-			CreateHandle();
 		}
 
 		public int MaxItems

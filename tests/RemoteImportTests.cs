@@ -27,6 +27,8 @@ public class RemoteImportTests
 		Assert.Equal("Remote Database", m_Form.TreeView.Nodes[0].Text);
 		Fixture.Tick(m_Form, Fixture.Node(m_Form, "North"), true);
 		Fixture.Tick(m_Form, Fixture.Node(m_Form, "Site B"), false);
+		// a busy window: the import of one site ends before its progress window could be shown
+		m_Form.EnabledChanged += delegate { System.Threading.Thread.Sleep(300); };
 		Fixture.Button(m_Form, "buttonImport").PerformClick();
 
 		string l_strSite = Path.Combine(m_strHostFolder, "Site A");

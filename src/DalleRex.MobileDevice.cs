@@ -149,6 +149,10 @@ namespace DalleRex.MobileDevice
 			{
 				objNotificationStatus.Dispose();
 			}
+			if (m_objRapi != null)
+			{
+				m_objRapi.Disconnect();
+			}
 		}
 
 		IPlugInForm IPlugBI.CreateForm(int iPlugInFormID, object objData) 
@@ -342,6 +346,7 @@ namespace DalleRex.MobileDevice
 			l_FolderBrowserDialog.RootFolder = System.Environment.SpecialFolder.Desktop;
 			DialogResult l_Return =  l_FolderBrowserDialog.ShowDialog(m_objHost.MainForm);
 			l_strRemotePath			= l_FolderBrowserDialog.SelectedPath;
+			l_FolderBrowserDialog.Dispose();
 
 			// Created even when the dialog is cancelled, which replaces the manager used for
 			// location queries.

@@ -105,8 +105,6 @@ namespace DalleRex.MobileDevice
 					
 					try
 					{
-						// Any exception here leaves the connection open, because this path returns
-						// without calling RemoteDisconnect.
 						GetPDADataBaseLocation();
 					}
 						//----------------------------------------------------
@@ -118,6 +116,8 @@ namespace DalleRex.MobileDevice
 							resourceManager.GetString("srNoDataBaseFound"),
 							resourceManager.GetString("srDatabaseError"),
 							MessageBoxButtons.OK);
+						Cursor.Current = Cursors.Arrow;
+						RemoteDisconnect();
 						return false;
 					}
 
@@ -520,8 +520,8 @@ namespace DalleRex.MobileDevice
 
 
 		/// <summary>
-		/// Can be raised off the UI thread, so the warning is posted to the main form. The flag is
-		/// set first, so a repeated event does nothing.
+		/// Can be raised off the UI thread, so the warning and the hiding of the forms are posted to
+		/// the main form. The flag is set first, so a repeated event does nothing.
 		/// </summary>
 		private void m_objRapi_RAPIDisconnected()
 		{
@@ -536,8 +536,8 @@ namespace DalleRex.MobileDevice
 					DCWarningDelegate dc = new DCWarningDelegate(ShowDCWarning);
 					m_objSourcePlugIn.Host.MainForm.BeginInvoke(dc);
 
-					m_ProgressForm.Hide();
-					m_ImportForm.Hide();
+					m_objSourcePlugIn.Host.MainForm.BeginInvoke(new MethodInvoker(m_ProgressForm.Hide));
+					m_objSourcePlugIn.Host.MainForm.BeginInvoke(new MethodInvoker(m_ImportForm.Hide));
 				}
 				catch
 				{
@@ -581,10 +581,8 @@ namespace DalleRex.MobileDevice
 				{
 					try
 					{
-						// Sites are looked up again by name in the temp database, so two sites
-						// with the same name resolve to the first match.
-						PWObject l_PDAObject = m_tempDataBase.Manager.FindObject(l_Object.Name,
-							ObjectType.Configuration, null, false);
+						// The checked node's own site, so two sites with the same name stay apart.
+						PWObject l_PDAObject = l_Object;
 
 						if( l_PDAObject != null)
 						{

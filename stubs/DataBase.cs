@@ -164,25 +164,5 @@ namespace DalleRex.DataBaseLibrary
 	public class DataManager
 	{
 		public PWObject Root;
-
-		/// <summary>
-		/// The first object of that name and type below a_Start, or below the root when it is null.
-		/// </summary>
-		public PWObject FindObject(string a_strName, ObjectType a_Type, PWObject a_Start, bool a_bAll)
-		{
-			foreach (PWObject l_Child in (a_Start ?? Root).Children)
-			{
-				if (l_Child.Name == a_strName && l_Child.DataObjectType == a_Type)
-				{
-					return l_Child;
-				}
-				PWObject l_Found = FindObject(a_strName, a_Type, l_Child, a_bAll);
-				if (l_Found != null)
-				{
-					return l_Found;
-				}
-			}
-			return null;
-		}
 	}
 }

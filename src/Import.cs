@@ -191,12 +191,12 @@ namespace DalleRex.MobileDevice
 		#region Mobile Device Management
 		private void GetPDADataBaseLocation()
 		{
-			RegistryKey lcl  = new RegistryKey(0x80000002, "SOFTWARE\\Valmebex\\DalleRex\\Database", false);
-			RegistryKey key2 = lcl.OpenSubKey("SOFTWARE\\Valmebex\\DalleRex\\Database");
+			RegistryKey l_LocalMachineKey = new RegistryKey(0x80000002, "SOFTWARE\\Valmebex\\DalleRex\\Database", false);
+			RegistryKey l_DataBaseKey = l_LocalMachineKey.OpenSubKey("SOFTWARE\\Valmebex\\DalleRex\\Database");
 
 			// Throws if the key or the Location value is missing, which InitForPDA reports as no
 			// database found.
-			m_strDataBaseLocation = key2.GetValue("Location").ToString();
+			m_strDataBaseLocation = l_DataBaseKey.GetValue("Location").ToString();
 			m_strDataBaseLocation = CheckPDAPath(m_strDataBaseLocation);
 		}
 
@@ -459,21 +459,21 @@ namespace DalleRex.MobileDevice
 		private void RecurseTempObjects(TreeNode a_ParentNode, PWObject a_ParentObject)
 		{
 
-			foreach( PWObject l_LoggingFunction in a_ParentObject.Children)
+			foreach( PWObject l_ChildObject in a_ParentObject.Children)
 			{
-				TreeNode l_PDANode = new TreeNode( l_LoggingFunction.Name ) as TreeNode;
-				l_PDANode.Tag = l_LoggingFunction;
+				TreeNode l_PDANode = new TreeNode( l_ChildObject.Name );
+				l_PDANode.Tag = l_ChildObject;
 
-				switch (l_LoggingFunction.DataObjectType)
+				switch (l_ChildObject.DataObjectType)
 				{
 					case ObjectType.Folder:
-						RecurseTempObjects(l_PDANode, l_LoggingFunction);
+						RecurseTempObjects(l_PDANode, l_ChildObject);
 						l_PDANode.ImageIndex = 1;
 						l_PDANode.SelectedImageIndex = 1;
 						break;
 
 					case ObjectType.ConfigurationFolder:
-						RecurseTempObjects(l_PDANode, l_LoggingFunction);
+						RecurseTempObjects(l_PDANode, l_ChildObject);
 						l_PDANode.ImageIndex = 2;
 						l_PDANode.SelectedImageIndex = 2;
 						break;

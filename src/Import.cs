@@ -50,8 +50,6 @@ namespace DalleRex.MobileDevice
 
 		private DalleRex.PlugIn.IPlugBI m_objSourcePlugIn;
 
-		private System.Resources.ResourceManager resources = new System.Resources.ResourceManager("MobileDevice.Language", System.Reflection.Assembly.GetExecutingAssembly());
-
 		//Form to open.
 		private ImportForm m_ImportForm;
 		private ImportMode m_Mode;
@@ -312,8 +310,8 @@ namespace DalleRex.MobileDevice
 			{
 				m_ProgressForm = new Valmebex.CommonStuff.ValmebexProgressForm();
 				m_ProgressForm.MaxItems = l_FileList.Count;
-				m_ProgressForm.Text = resources.GetString("strCopyingFiles");
-				m_ProgressForm.Caption = resources.GetString("strCopyingFilesCaption");
+				m_ProgressForm.Text = resourceManager.GetString("strCopyingFiles");
+				m_ProgressForm.Caption = resourceManager.GetString("strCopyingFilesCaption");
 				m_ProgressForm.Value = 0;
 				// When the progress form closes, the import form is shown again unless the device
 				// has disconnected.

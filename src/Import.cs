@@ -89,8 +89,6 @@ namespace DalleRex.MobileDevice
 			bool l_bConnected = RemoteConnect();
 			if (l_bConnected)
 			{
-				Cursor ld_Cursor = Cursor.Current;
-				
 				try
 				{
 					Cursor.Current = Cursors.WaitCursor;
@@ -575,13 +573,10 @@ namespace DalleRex.MobileDevice
 
 				// If the host database is not a DataBase, the collection is still null here, and
 				// the outer catch reports the error.
-				foreach (PWObject l_Object in l_LoggersCollection)
+				foreach (PWObject l_PDAObject in l_LoggersCollection)
 				{
 					try
 					{
-						// The checked node's own site, so two sites with the same name stay apart.
-						PWObject l_PDAObject = l_Object;
-
 						if( l_PDAObject != null)
 						{
 							LoggerConfig l_Config = m_tempDataBase.GetConfigData(l_PDAObject, true);

@@ -180,8 +180,6 @@ namespace DalleRex.MobileDevice
 			if (e.Action == TreeViewAction.ByMouse ||
 				e.Action == TreeViewAction.ByKeyboard)
 			{
-				TreeView tree = sender as TreeView;
-				TreeNode top = tree.TopNode;
 				TreeNode node = e.Node;
 				foreach (TreeNode n in node.Nodes)
 				{

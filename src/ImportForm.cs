@@ -196,7 +196,7 @@ namespace DalleRex.MobileDevice
 				foreach (TreeNode n in this.Tag as List<TreeNode>)
 				{
 					PWObject pwObj = n.Tag as PWObject;
-					if (n.Checked && pwObj.DataObjectType == ObjectType.SiteObject)
+					if (n.Checked && pwObj.DataObjectType == ObjectType.Configuration)
 					{
 						m_SiteSelected = true;
 					}
@@ -231,15 +231,15 @@ namespace DalleRex.MobileDevice
 			{
 				// Ticks go further down only below group and subgroup nodes.
 				PWObject pwObj = (PWObject)a_Node.Tag;
-				if (pwObj.DataObjectType == ObjectType.DLUTypeObject ||
-					pwObj.DataObjectType == ObjectType.DLUSubTypeObject)
+				if (pwObj.DataObjectType == ObjectType.Folder ||
+					pwObj.DataObjectType == ObjectType.ConfigurationFolder)
 				{
 					n.Checked = a_Node.Checked;
 					RecurseTreeAndCheck(n);
 				}
 			}
 			PWObject p = a_Node.Tag as PWObject;
-			if (p.DataObjectType == ObjectType.SiteObject && a_Node.Checked)
+			if (p.DataObjectType == ObjectType.Configuration && a_Node.Checked)
 			{
 				m_SiteSelected = true;
 			}

@@ -9,12 +9,7 @@ namespace DalleRex.CommonData
 		Folder,
 		ConfigurationFolder,
 		Configuration,
-		LoggingFunction,
-
-		// the same kinds, as the import form names them
-		DLUTypeObject = Folder,
-		DLUSubTypeObject = ConfigurationFolder,
-		SiteObject = Configuration
+		LoggingFunction
 	}
 
 	public enum EventDataBlockTypes

@@ -14,7 +14,7 @@ namespace DalleRex.DataBaseLibrary
 		private const string m_strStructureFile = "FileStructure.xml";
 		private const string m_strConfigFile = "Config.txt";
 		private const string m_strEventsFile = "Events.txt";
-		// element names of FileStructure.xml, by ObjectType (its aliases make ToString ambiguous)
+		// element names of FileStructure.xml, by ObjectType
 		private static readonly string[] m_ElementNames =
 			{ "FileStructure", "Folder", "ConfigurationFolder", "Configuration", "LoggingFunction" };
 

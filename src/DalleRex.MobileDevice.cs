@@ -162,7 +162,7 @@ namespace DalleRex.MobileDevice
 			switch (iPlugInFormID)
 			{
 				case (int)FormID.MobileDeviceImport:
-					l_objPlugInForm = new ImportForm() as IPlugInForm;
+					l_objPlugInForm = new ImportForm();
 					break;
 			}
 
@@ -251,17 +251,17 @@ namespace DalleRex.MobileDevice
 		#endregion
 
 		#region
-		private void GetRapiObject(ref PlugCmd aobjCmd)
+		private void GetRapiObject(ref PlugCmd a_objCmd)
 		{
-			ArrayList l_LArrayList = new System.Collections.ArrayList();
+			ArrayList l_ArgOut = new System.Collections.ArrayList();
 
 			if (m_objRapi == null)
 			{
 				m_objRapi = new RAPI();
 			}
-			l_LArrayList.Add(m_objRapi);
+			l_ArgOut.Add(m_objRapi);
 
-			aobjCmd.ArgOut = l_LArrayList;
+			a_objCmd.ArgOut = l_ArgOut;
 		}
 
         /// <summary>
@@ -277,10 +277,10 @@ namespace DalleRex.MobileDevice
         /// <param name="a_objCmd"></param>
         private void GetDataBaseLocation(ref PlugCmd a_objCmd)
         {
-            ArrayList l_LArrayList = new System.Collections.ArrayList();
+            ArrayList l_ArgOut = new System.Collections.ArrayList();
 
-            l_LArrayList.Add(m_PDAImportManager.PDADataBaseLocation);
-            a_objCmd.ArgOut = l_LArrayList;
+            l_ArgOut.Add(m_PDAImportManager.PDADataBaseLocation);
+            a_objCmd.ArgOut = l_ArgOut;
         }
 
 		#endregion

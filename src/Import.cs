@@ -690,7 +690,7 @@ namespace DalleRex.MobileDevice
 
 		#endregion
 
-		#region Public_////_properties////
+		#region Public Properties
 
 		
 		/// <summary>

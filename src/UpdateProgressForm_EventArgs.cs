@@ -9,9 +9,9 @@ namespace DalleRex.MobileDevice
 	{	
 		private UpdateMode m_Mode;
 
-		public UpdateProgressForm_EventArgs(UpdateMode m)
+		public UpdateProgressForm_EventArgs(UpdateMode a_Mode)
 		{
-			m_Mode = m;
+			m_Mode = a_Mode;
 		}
 
 		/// <summary>

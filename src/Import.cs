@@ -617,8 +617,7 @@ namespace DalleRex.MobileDevice
 								}
 							}
 						}
-						// A site that is not found still advances the progress bar. A site that
-						// throws does not.
+						// A site that throws does not advance the progress bar.
 						m_ProgressForm.Increment();
 					}
 					catch (Exception a_e)
